@@ -1,0 +1,7 @@
+namespace Evveto.FrameWork.Utilidad
+{
+    public interface ITest
+    {
+        string HelloWorld { get; }
+    }
+}

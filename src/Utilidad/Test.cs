@@ -1,0 +1,9 @@
+namespace Evveto.FrameWork.Utilidad
+{
+    public class Test : ITest
+    {
+
+        public string HelloWorld => "Hola mundo";
+
+    }
+}

@@ -1,0 +1,23 @@
+using System;
+
+namespace Evveto.FrameWork.Utilidad
+{
+    public class Utilidad
+    {
+
+        public static string FormatoFecha = "dd/MM/yyyy";
+        public static string FormatoFechaHora = "dd/MM/yyyy hh:mm:ss";
+
+        public static string FechaActual()
+        {
+            return DateTime.Now.ToString(FormatoFecha);
+        }
+
+        public static string FechaHoraAcutal()
+        {
+            return DateTime.Now.ToString(FormatoFechaHora);
+        }
+
+
+    }
+}
