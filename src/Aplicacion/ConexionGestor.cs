@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace Evveto.FrameWork.Aplicacion
 {
-    public class ConexionGestor : IDisposable
+    public class ConexionGestor : IConexion
     {
 
         private ConexionDbo objDbo;

@@ -21,7 +21,7 @@ namespace Evveto.FrameWork.Utilidad
 
             string fecha = DateTime.Now.ToString("ddMMyyyy");
 
-            return GuardarArchivoTxt(string.Format("{0}\\{1}_{2}.txt", directorio, "Log", fecha), resultado);
+            return GuardarArchivoTxt(string.Format("{0}/{1}_{2}.txt", directorio, "Log", fecha), resultado);
         }
 
         private static bool GuardarArchivoTxt(string direccion, string texto)
