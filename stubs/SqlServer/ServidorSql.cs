@@ -274,9 +274,7 @@ namespace Evveto.FrameWork.Stubs.SqlServer
             lector.ReadUInt16();
             if (!esExecuteSql)
             {
-                respuesta.Error(2812, 16, "Solo se admite el procedimiento sp_executesql.");
-                respuesta.Done(0xFE, CON_ERROR, 0, 0);
-                return;
+                throw new NotSupportedException("Solo se admite el procedimiento sp_executesql.");
             }
 
             List<object> valores = new List<object>();
