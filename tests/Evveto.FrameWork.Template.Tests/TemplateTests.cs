@@ -1,5 +1,4 @@
 using Evveto.FrameWork.Template;
-using System;
 using System.Linq;
 using System.Windows.Forms;
 using Xunit;

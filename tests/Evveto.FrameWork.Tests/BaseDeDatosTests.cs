@@ -65,7 +65,7 @@ namespace Evveto.FrameWork.Tests
 
         public int Crear(string nombre, decimal? precio)
         {
-            string codigo = cadena == null ? ProximaSecuenciaString("Producto", "Codigo", 4) : ProximaSecuenciaString("Producto", "Codigo", 4, cadena);
+            string codigo = ProximoCodigo();
             string sql = "INSERT INTO Producto (Codigo, Nombre, Precio) VALUES (@codigo, @nombre, @precio); SELECT SCOPE_IDENTITY()";
             List<SqlParameter> parametros = new List<SqlParameter>
             {
@@ -161,7 +161,7 @@ namespace Evveto.FrameWork.Tests
             ConexionArchivoTests.Guardar(servidor.Conexion("master"));
             Assert.True(gestor.ActualizarStringConexion());
             Assert.Contains("Initial Catalog = master;", BaseDbo.conexionString);
-            Assert.Contains("127.0.0.1," + servidor.Conexion("master").servidor.Split(',')[1], BaseDbo.conexionString);
+            Assert.Contains("Data Source = " + servidor.Conexion("master").servidor + ";", BaseDbo.conexionString);
         }
 
         [Fact]
