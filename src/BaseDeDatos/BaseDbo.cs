@@ -800,21 +800,23 @@ namespace Evveto.FrameWork.BaseDeDatos
         /// <param name="conexion">Conexión a partir de la cual se definirá la cadena de conexión.</param>
         private void StringConexion(Conexion conexion)
         {
-            conexionString = "Data Source = @servidor; Initial Catalog = @baseDeDatos; ";
+            SqlConnectionStringBuilder cadena = new SqlConnectionStringBuilder();
             if (!conexion.seguridadIntegrada)
             {
-                conexionString += " Persist Security Info = true; User ID = @usuario; Password = @password; Encrypt=False";
-                conexionString = conexionString.Replace("@servidor", conexion.servidor);
-                conexionString = conexionString.Replace("@baseDeDatos", conexion.baseDeDatos);
-                conexionString = conexionString.Replace("@usuario", conexion.usuario);
-                conexionString = conexionString.Replace("@password", conexion.password);
+                cadena.PersistSecurityInfo = true;
+                cadena.Encrypt = false;
+                cadena.DataSource = conexion.servidor;
+                cadena.InitialCatalog = conexion.baseDeDatos;
+                cadena.UserID = conexion.usuario;
+                cadena.Password = conexion.password;
             }
             else
             {
-                conexionString += " Integrated Security = true";
-                conexionString = conexionString.Replace("@servidor", conexion.servidor);
-                conexionString = conexionString.Replace("@baseDeDatos", conexion.baseDeDatos);
+                cadena.IntegratedSecurity = true;
+                cadena.DataSource = conexion.servidor;
+                cadena.InitialCatalog = conexion.baseDeDatos;
             }
+            conexionString = cadena.ConnectionString;
 
         }
 

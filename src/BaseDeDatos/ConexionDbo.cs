@@ -72,7 +72,7 @@ namespace Evveto.FrameWork.BaseDeDatos
 
                 foreach (System.Data.DataRow row in dtServidoresSQL.Rows)
                 {
-                    lista.Add(Convert.ToString(row["ServerName"]).Trim() + "\\" + Convert.ToString(row["InstanceName"]).Trim());
+                    lista.Add((Convert.ToString(row["ServerName"]).Trim() + "\\" + Convert.ToString(row["InstanceName"]).Trim()).TrimEnd('\\'));
                 }
 
                 return lista;    
@@ -89,23 +89,24 @@ namespace Evveto.FrameWork.BaseDeDatos
 
         public string conexionStringTemporal(Conexion conexion)
         {
-            string conexionSQL = "Data Source = @servidor; Initial Catalog = @baseDeDatos; ";
+            SqlConnectionStringBuilder conexionSQL = new SqlConnectionStringBuilder();
             if (!conexion.seguridadIntegrada)
             {
-                conexionSQL += " Persist Security Info = true; User ID = @usuario; Password = @password; Encrypt=False";
-                conexionSQL = conexionSQL.Replace("@servidor", conexion.servidor);
-                conexionSQL = conexionSQL.Replace("@baseDeDatos", conexion.baseDeDatos);
-                conexionSQL = conexionSQL.Replace("@usuario", conexion.usuario);
-                conexionSQL = conexionSQL.Replace("@password", conexion.password);
+                conexionSQL.PersistSecurityInfo = true;
+                conexionSQL.Encrypt = false;
+                conexionSQL.DataSource = conexion.servidor;
+                conexionSQL.InitialCatalog = conexion.baseDeDatos;
+                conexionSQL.UserID = conexion.usuario;
+                conexionSQL.Password = conexion.password;
             }
             else
             {
-                conexionSQL += " Integrated Security = true";
-                conexionSQL = conexionSQL.Replace("@servidor", conexion.servidor);
-                conexionSQL = conexionSQL.Replace("@baseDeDatos", conexion.baseDeDatos);
+                conexionSQL.IntegratedSecurity = true;
+                conexionSQL.DataSource = conexion.servidor;
+                conexionSQL.InitialCatalog = conexion.baseDeDatos;
             }
 
-            return conexionSQL;
+            return conexionSQL.ConnectionString;
         }
 
         public List<string> ObtenerListaBaseDeDatos()
@@ -235,11 +236,12 @@ namespace Evveto.FrameWork.BaseDeDatos
             {
                 throw new Exception(Mensajes.ARCHIVO_CONEXION_FORMATO);
             }
-            if (doc.GetElementsByTagName("Usuario").Item(0).InnerXml.Trim().Equals(""))
+            bool seguridadIntegrada = Convert.ToBoolean(doc.GetElementsByTagName("SeguridadIntegrada").Item(0).InnerXml);
+            if (!seguridadIntegrada && doc.GetElementsByTagName("Usuario").Item(0).InnerXml.Trim().Equals(""))
             {
                 throw new Exception(Mensajes.ARCHIVO_CONEXION_USUARIO);
             }
-            if (doc.GetElementsByTagName("Clave").Item(0).InnerXml.Trim().Equals(""))
+            if (!seguridadIntegrada && doc.GetElementsByTagName("Clave").Item(0).InnerXml.Trim().Equals(""))
             {
                 throw new Exception(Mensajes.ARCHIVO_CONEXION_CLAVE);
             }
@@ -277,10 +279,10 @@ namespace Evveto.FrameWork.BaseDeDatos
 
                 if (!ValidarValoresXml(doc)) { return false; }
 
-                usuarioBaseDeDatosXml = doc.GetElementsByTagName("Usuario").Item(0).InnerXml;
-                claveBaseDeDatosXml = doc.GetElementsByTagName("Clave").Item(0).InnerXml;
-                servidorBaseDeDatosXml = doc.GetElementsByTagName("NombreServidor").Item(0).InnerXml;
-                nombreBaseDeDatosXml = doc.GetElementsByTagName("NombreBaseDeDatos").Item(0).InnerXml;
+                usuarioBaseDeDatosXml = doc.GetElementsByTagName("Usuario").Item(0).InnerText;
+                claveBaseDeDatosXml = doc.GetElementsByTagName("Clave").Item(0).InnerText;
+                servidorBaseDeDatosXml = doc.GetElementsByTagName("NombreServidor").Item(0).InnerText;
+                nombreBaseDeDatosXml = doc.GetElementsByTagName("NombreBaseDeDatos").Item(0).InnerText;
                 seguridadIntegradaXml = Convert.ToBoolean(doc.GetElementsByTagName("SeguridadIntegrada").Item(0).InnerXml);
                 seguridadAuditoriaXml = Convert.ToBoolean(doc.GetElementsByTagName("SeguridadAuditoria").Item(0).InnerXml);
                 return true;

@@ -6,7 +6,7 @@ namespace Evveto.FrameWork.Utilidad
     {
 
         public static string FormatoFecha = "dd/MM/yyyy";
-        public static string FormatoFechaHora = "dd/MM/yyyy hh:mm:ss";
+        public static string FormatoFechaHora = "dd/MM/yyyy HH:mm:ss";
 
         public static string FechaActual()
         {

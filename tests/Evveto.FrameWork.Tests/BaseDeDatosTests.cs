@@ -18,7 +18,8 @@ namespace Evveto.FrameWork.Tests
     public class ServidorFixture : IDisposable
     {
         public const string Usuario = "sa";
-        public const string Clave = "Clave.2026";
+        // Con ';' y '&', que la cadena de conexión y el archivo de conexión deben guardar tal cual.
+        public const string Clave = "Cla;ve&2026";
         private readonly string carpeta = Path.Combine(Path.GetTempPath(), "evveto-" + Guid.NewGuid());
         private readonly ServidorSql servidor;
 
@@ -156,12 +157,14 @@ namespace Evveto.FrameWork.Tests
             ConexionGestor gestor = new ConexionGestor();
 
             Assert.True(gestor.ActualizarStringConexion(servidor.Conexion("Ventas")));
-            Assert.Contains("Initial Catalog = Ventas;", BaseDbo.conexionString);
+            Assert.Equal("Ventas", new SqlConnectionStringBuilder(BaseDbo.conexionString).InitialCatalog);
 
             ConexionArchivoTests.Guardar(servidor.Conexion("master"));
             Assert.True(gestor.ActualizarStringConexion());
-            Assert.Contains("Initial Catalog = master;", BaseDbo.conexionString);
-            Assert.Contains("Data Source = " + servidor.Conexion("master").servidor + ";", BaseDbo.conexionString);
+            SqlConnectionStringBuilder cadena = new SqlConnectionStringBuilder(BaseDbo.conexionString);
+            Assert.Equal("master", cadena.InitialCatalog);
+            Assert.Equal(servidor.Conexion("master").servidor, cadena.DataSource);
+            Assert.Equal(ServidorFixture.Clave, cadena.Password);
         }
 
         [Fact]

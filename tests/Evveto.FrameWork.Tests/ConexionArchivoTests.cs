@@ -27,19 +27,19 @@ namespace Evveto.FrameWork.Tests
             using (IConexion gestor = new ConexionGestor())
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(Archivo));
-                gestor.crearXML(new Conexion("127.0.0.1,1433", "Ventas", "sa", "Clave.2026", false, true), Archivo);
+                gestor.crearXML(new Conexion("127.0.0.1,1433", "Ventas", "sa", "Cla&ve<2026", false, true), Archivo);
 
                 Assert.True(gestor.CargarConfiguracionDb());
                 Assert.Equal("127.0.0.1,1433", gestor.ServidorDeBaseDeDatos);
                 Assert.Equal("Ventas", gestor.NombreBaseDeDatos);
                 Assert.Equal("sa", gestor.UsuarioBaseDeDatos);
-                Assert.Equal("Clave.2026", gestor.ClaveBaseDeDatos);
+                Assert.Equal("Cla&ve<2026", gestor.ClaveBaseDeDatos);
                 Assert.True(gestor.SeguridadAuditoria);
                 Conexion conexion = gestor.ObtenerConexion();
                 Assert.Equal("127.0.0.1,1433", conexion.servidor);
                 Assert.Equal("Ventas", conexion.baseDeDatos);
                 Assert.Equal("sa", conexion.usuario);
-                Assert.Equal("Clave.2026", conexion.password);
+                Assert.Equal("Cla&ve<2026", conexion.password);
                 Assert.False(conexion.seguridadIntegrada);
             }
         }
@@ -64,6 +64,9 @@ namespace Evveto.FrameWork.Tests
         {
             Guardar(new Conexion("127.0.0.1,1433", "Ventas", "", "Clave.2026", false, false));
             Assert.Equal(Mensajes.ARCHIVO_CONEXION_USUARIO, Assert.Throws<Exception>(() => new ConexionGestor().CargarConfiguracionDb()).Message);
+            // Con seguridad integrada, el usuario y la clave pueden quedar en blanco.
+            Guardar(new Conexion("127.0.0.1,1433", "Ventas", "", "", true, false));
+            Assert.True(new ConexionGestor().CargarConfiguracionDb());
 
             File.WriteAllText(Archivo, "esto no es XML");
             Assert.Equal(Mensajes.ARCHIVO_CONEXION_FORMATO, Assert.Throws<Exception>(() => new ConexionGestor().CargarConfiguracionDb()).Message);

@@ -59,7 +59,8 @@ namespace Evveto.FrameWork.Tests
             Assert.True(Guid.TryParse(Serial.Generar(), out _));
             Assert.NotEqual(Serial.Generar(), Serial.Generar());
             Assert.Equal(DateTime.Now.ToString("dd/MM/yyyy"), Utilidad.Utilidad.FechaActual());
-            Assert.Equal(Utilidad.Utilidad.FechaActual() + DateTime.Now.ToString(" hh:mm"), Utilidad.Utilidad.FechaHoraAcutal().Substring(0, 16));
+            Assert.Equal(Utilidad.Utilidad.FechaActual() + DateTime.Now.ToString(" HH:mm"), Utilidad.Utilidad.FechaHoraAcutal().Substring(0, 16));
+            Assert.Equal("13/12/2026 15:30:00", new DateTime(2026, 12, 13, 15, 30, 0).ToString(Utilidad.Utilidad.FormatoFechaHora));
             ITest prueba = new Test();
             Assert.Equal("Hola mundo", prueba.HelloWorld);
         }
