@@ -3,6 +3,7 @@ using System.Data;
 using System.Collections.Generic;
 using Microsoft.Data.SqlClient;
 using Evveto.FrameWork.Entidad;
+using Evveto.FrameWork.Utilidad;
 
 namespace Evveto.FrameWork.BaseDeDatos
 {
@@ -30,23 +31,23 @@ namespace Evveto.FrameWork.BaseDeDatos
 			}
             catch (FormatException ex)
             {
-                ex.HelpLink = "894";
+                ex.HelpLink = Mensajes.SQL;
                 throw new Exception(ex.Message, ex);
             }
             catch (InvalidCastException ex)
             {
-                ex.HelpLink = "894";
+                ex.HelpLink = Mensajes.SQL;
                 throw new Exception(ex.Message, ex);
             }
             catch (OverflowException ex)
             {
-                ex.HelpLink = "894";
+                ex.HelpLink = Mensajes.SQL;
                 throw new Exception(ex.Message, ex);
             }
             catch (Exception ex)
             {
-                ex.HelpLink = "894";
-                throw new Exception(string.Format("Campo {0} no existe.", campo), ex);
+                ex.HelpLink = Mensajes.SQL;
+                throw new Exception(string.Format(Mensajes.SQL_CAMPO_NO_EXISTE, campo), ex);
             }
         }
 
@@ -64,23 +65,23 @@ namespace Evveto.FrameWork.BaseDeDatos
             }
             catch (FormatException ex)
             {
-                ex.HelpLink = "894";
+                ex.HelpLink = Mensajes.SQL;
                 throw new Exception(ex.Message, ex);
             }
             catch (InvalidCastException ex)
             {
-                ex.HelpLink = "894";
+                ex.HelpLink = Mensajes.SQL;
                 throw new Exception(ex.Message, ex);
             }
             catch (OverflowException ex)
             {
-                ex.HelpLink = "894";
+                ex.HelpLink = Mensajes.SQL;
                 throw new Exception(ex.Message, ex);
             }
             catch (Exception ex)
             {
-                ex.HelpLink = "894";
-                throw new Exception(string.Format("Campo {0} no existe.", campo), ex);
+                ex.HelpLink = Mensajes.SQL;
+                throw new Exception(string.Format(Mensajes.SQL_CAMPO_NO_EXISTE, campo), ex);
             }
         }
 
@@ -109,23 +110,23 @@ namespace Evveto.FrameWork.BaseDeDatos
             }
             catch (FormatException ex)
             {
-                ex.HelpLink = "894";
+                ex.HelpLink = Mensajes.SQL;
                 throw new Exception(ex.Message, ex);
             }
             catch (InvalidCastException ex)
             {
-                ex.HelpLink = "894";
+                ex.HelpLink = Mensajes.SQL;
                 throw new Exception(ex.Message, ex);
             }
             catch (OverflowException ex)
             {
-                ex.HelpLink = "894";
+                ex.HelpLink = Mensajes.SQL;
                 throw new Exception(ex.Message, ex);
             }
             catch (Exception ex)
             {
-                ex.HelpLink = "894";
-                throw new Exception(string.Format("Campo {0} no existe.", campo), ex);
+                ex.HelpLink = Mensajes.SQL;
+                throw new Exception(string.Format(Mensajes.SQL_CAMPO_NO_EXISTE, campo), ex);
             }
         }
 
@@ -143,23 +144,23 @@ namespace Evveto.FrameWork.BaseDeDatos
             }
             catch (FormatException ex)
             {
-                ex.HelpLink = "894";
+                ex.HelpLink = Mensajes.SQL;
                 throw new Exception(ex.Message, ex);
             }
             catch (InvalidCastException ex)
             {
-                ex.HelpLink = "894";
+                ex.HelpLink = Mensajes.SQL;
                 throw new Exception(ex.Message, ex);
             }
             catch (OverflowException ex)
             {
-                ex.HelpLink = "894";
+                ex.HelpLink = Mensajes.SQL;
                 throw new Exception(ex.Message, ex);
             }
             catch (Exception ex)
             {
-                ex.HelpLink = "894";
-                throw new Exception(string.Format("Campo {0} no existe.", campo), ex);
+                ex.HelpLink = Mensajes.SQL;
+                throw new Exception(string.Format(Mensajes.SQL_CAMPO_NO_EXISTE, campo), ex);
             }
         }
 
@@ -177,18 +178,18 @@ namespace Evveto.FrameWork.BaseDeDatos
             }
             catch (FormatException ex)
             {
-                ex.HelpLink = "894";
+                ex.HelpLink = Mensajes.SQL;
                 throw new Exception(ex.Message, ex);
             }
             catch (InvalidCastException ex)
             {
-                ex.HelpLink = "894";
+                ex.HelpLink = Mensajes.SQL;
                 throw new Exception(ex.Message, ex);
             }
             catch (Exception ex)
             {
-                ex.HelpLink = "894";
-                throw new Exception(string.Format("Campo {0} no existe.", campo), ex);
+                ex.HelpLink = Mensajes.SQL;
+                throw new Exception(string.Format(Mensajes.SQL_CAMPO_NO_EXISTE, campo), ex);
             }
         }
 
@@ -224,18 +225,18 @@ namespace Evveto.FrameWork.BaseDeDatos
             }
             catch (FormatException ex)
             {
-                ex.HelpLink = "894";
+                ex.HelpLink = Mensajes.SQL;
                 throw new Exception(ex.Message, ex);
             }
             catch (InvalidCastException ex)
             {
-                ex.HelpLink = "894";
+                ex.HelpLink = Mensajes.SQL;
                 throw new Exception(ex.Message, ex);
             }
             catch (Exception ex)
             {
-                ex.HelpLink = "894";
-                throw new Exception(string.Format("Campo {0} no existe.", campo), ex);
+                ex.HelpLink = Mensajes.SQL;
+                throw new Exception(string.Format(Mensajes.SQL_CAMPO_NO_EXISTE, campo), ex);
             }
         }
 
@@ -257,18 +258,18 @@ namespace Evveto.FrameWork.BaseDeDatos
             }
             catch (FormatException ex)
             {
-                ex.HelpLink = "894";
+                ex.HelpLink = Mensajes.SQL;
                 throw new Exception(ex.Message, ex);
             }
             catch (InvalidCastException ex)
             {
-                ex.HelpLink = "894";
+                ex.HelpLink = Mensajes.SQL;
                 throw new Exception(ex.Message, ex);
             }
             catch (Exception ex)
             {
-                ex.HelpLink = "894";
-                throw new Exception(string.Format("Campo {0} no existe.", campo), ex);
+                ex.HelpLink = Mensajes.SQL;
+                throw new Exception(string.Format(Mensajes.SQL_CAMPO_NO_EXISTE, campo), ex);
             }
         }
 
@@ -286,23 +287,23 @@ namespace Evveto.FrameWork.BaseDeDatos
             }
             catch (FormatException ex)
             {
-                ex.HelpLink = "894";
+                ex.HelpLink = Mensajes.SQL;
                 throw new Exception(ex.Message, ex);
             }
             catch (InvalidCastException ex)
             {
-                ex.HelpLink = "894";
+                ex.HelpLink = Mensajes.SQL;
                 throw new Exception(ex.Message, ex);
             }
             catch (OverflowException ex)
             {
-                ex.HelpLink = "894";
+                ex.HelpLink = Mensajes.SQL;
                 throw new Exception(ex.Message, ex);
             }
             catch (Exception ex)
             {
-                ex.HelpLink = "894";
-                throw new Exception(string.Format("Campo {0} no existe.", campo), ex);
+                ex.HelpLink = Mensajes.SQL;
+                throw new Exception(string.Format(Mensajes.SQL_CAMPO_NO_EXISTE, campo), ex);
             }
         }
 
@@ -320,23 +321,23 @@ namespace Evveto.FrameWork.BaseDeDatos
             }
             catch (FormatException ex)
             {
-                ex.HelpLink = "894";
+                ex.HelpLink = Mensajes.SQL;
                 throw new Exception(ex.Message, ex);
             }
             catch (InvalidCastException ex)
             {
-                ex.HelpLink = "894";
+                ex.HelpLink = Mensajes.SQL;
                 throw new Exception(ex.Message, ex);
             }
             catch (OverflowException ex)
             {
-                ex.HelpLink = "894";
+                ex.HelpLink = Mensajes.SQL;
                 throw new Exception(ex.Message, ex);
             }
             catch (Exception ex)
             {
-                ex.HelpLink = "894";
-                throw new Exception(string.Format("Campo {0} no existe.", campo), ex);
+                ex.HelpLink = Mensajes.SQL;
+                throw new Exception(string.Format(Mensajes.SQL_CAMPO_NO_EXISTE, campo), ex);
             }
         }
 
@@ -369,12 +370,12 @@ namespace Evveto.FrameWork.BaseDeDatos
             }
             catch (ArgumentException ex)
             {
-                ex.HelpLink = "894";
+                ex.HelpLink = Mensajes.SQL;
                 throw new Exception(ex.Message, ex);
             }
             catch (SqlException ex)
             {
-                ex.HelpLink = "894";
+                ex.HelpLink = Mensajes.SQL;
                 throw new Exception(ex.Message, ex);
             }
         }
@@ -407,12 +408,12 @@ namespace Evveto.FrameWork.BaseDeDatos
             }
             catch (ArgumentException ex)
             {
-                ex.HelpLink = "894";
+                ex.HelpLink = Mensajes.SQL;
                 throw new Exception(ex.Message, ex);
             }
             catch (SqlException ex)
             {
-                ex.HelpLink = "894";
+                ex.HelpLink = Mensajes.SQL;
                 throw new Exception(ex.Message, ex);
             }
         }
@@ -445,12 +446,12 @@ namespace Evveto.FrameWork.BaseDeDatos
             }
             catch (ArgumentException ex)
             {
-                ex.HelpLink = "894";
+                ex.HelpLink = Mensajes.SQL;
                 throw new Exception(ex.Message, ex);
             }
             catch (SqlException ex)
             {
-                ex.HelpLink = "894";
+                ex.HelpLink = Mensajes.SQL;
                 throw new Exception(ex.Message, ex);
             }
         }
@@ -482,12 +483,12 @@ namespace Evveto.FrameWork.BaseDeDatos
             }
             catch (ArgumentException ex)
             {
-                ex.HelpLink = "894";
+                ex.HelpLink = Mensajes.SQL;
                 throw new Exception(ex.Message, ex);
             }
             catch (SqlException ex)
             {
-                ex.HelpLink = "894";
+                ex.HelpLink = Mensajes.SQL;
                 throw new Exception(ex.Message, ex);
             }
         }
@@ -525,12 +526,12 @@ namespace Evveto.FrameWork.BaseDeDatos
             }
             catch (ArgumentException ex)
             {
-                ex.HelpLink = "894";
+                ex.HelpLink = Mensajes.SQL;
                 throw new Exception(ex.Message, ex);
             }
             catch (SqlException ex)
             {
-                ex.HelpLink = "894";
+                ex.HelpLink = Mensajes.SQL;
                 throw new Exception(ex.Message, ex);
             }
         }
@@ -565,12 +566,12 @@ namespace Evveto.FrameWork.BaseDeDatos
             }
             catch (ArgumentException ex)
             {
-                ex.HelpLink = "894";
+                ex.HelpLink = Mensajes.SQL;
                 throw new Exception(ex.Message, ex);
             }
             catch (SqlException ex)
             {
-                ex.HelpLink = "894";
+                ex.HelpLink = Mensajes.SQL;
                 throw new Exception(ex.Message, ex);
             }
         }
@@ -609,12 +610,12 @@ namespace Evveto.FrameWork.BaseDeDatos
             }
             catch (ArgumentException ex)
             {
-                ex.HelpLink = "894";
+                ex.HelpLink = Mensajes.SQL;
                 throw new Exception(ex.Message, ex);
             }
             catch (SqlException ex)
             {
-                ex.HelpLink = "894";
+                ex.HelpLink = Mensajes.SQL;
                 throw new Exception(ex.Message, ex);
             }
         }
@@ -650,12 +651,12 @@ namespace Evveto.FrameWork.BaseDeDatos
             }
             catch (ArgumentException ex)
             {
-                ex.HelpLink = "894";
+                ex.HelpLink = Mensajes.SQL;
                 throw new Exception(ex.Message, ex);
             }
             catch (SqlException ex)
             {
-                ex.HelpLink = "894";
+                ex.HelpLink = Mensajes.SQL;
                 throw new Exception(ex.Message, ex);
             }
         }
@@ -683,12 +684,12 @@ namespace Evveto.FrameWork.BaseDeDatos
             }
             catch (ArgumentException ex)
             {
-                ex.HelpLink = "894";
+                ex.HelpLink = Mensajes.SQL;
                 throw new Exception(ex.Message, ex);
             }
             catch (SqlException ex)
             {
-                ex.HelpLink = "894";
+                ex.HelpLink = Mensajes.SQL;
                 throw new Exception(ex.Message, ex);
             }
         }
@@ -717,12 +718,12 @@ namespace Evveto.FrameWork.BaseDeDatos
             }
             catch (ArgumentException ex)
             {
-                ex.HelpLink = "894";
+                ex.HelpLink = Mensajes.SQL;
                 throw new Exception(ex.Message, ex);
             }
             catch (SqlException ex)
             {
-                ex.HelpLink = "894";
+                ex.HelpLink = Mensajes.SQL;
                 throw new Exception(ex.Message, ex);
             }
         }
@@ -750,12 +751,12 @@ namespace Evveto.FrameWork.BaseDeDatos
             }
             catch (ArgumentException ex)
             {
-                ex.HelpLink = "894";
+                ex.HelpLink = Mensajes.SQL;
                 throw new Exception(ex.Message, ex);
             }
             catch (SqlException ex)
             {
-                ex.HelpLink = "894";
+                ex.HelpLink = Mensajes.SQL;
                 throw new Exception(ex.Message, ex);
             }
         }
@@ -784,12 +785,12 @@ namespace Evveto.FrameWork.BaseDeDatos
             }
             catch (ArgumentException ex)
             {
-                ex.HelpLink = "894";
+                ex.HelpLink = Mensajes.SQL;
                 throw new Exception(ex.Message, ex);
             }
             catch (SqlException ex)
             {
-                ex.HelpLink = "894";
+                ex.HelpLink = Mensajes.SQL;
                 throw new Exception(ex.Message, ex);
             }
         }
