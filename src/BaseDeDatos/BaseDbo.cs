@@ -27,7 +27,7 @@ namespace Evveto.FrameWork.BaseDeDatos
 		{
 			try
 			{
-				return (Int32)(reader[campo] != DBNull.Value ? Convert.ToInt32(reader[campo]) : 0);
+				return reader[campo] != DBNull.Value ? Convert.ToInt32(reader[campo]) : 0;
 			}
             catch (FormatException ex)
             {
@@ -61,7 +61,7 @@ namespace Evveto.FrameWork.BaseDeDatos
         {
             try
             {
-                return (long)(reader[campo] != DBNull.Value ? Convert.ToInt64(reader[campo]) : 0);
+                return reader[campo] != DBNull.Value ? Convert.ToInt64(reader[campo]) : 0;
             }
             catch (FormatException ex)
             {
@@ -93,7 +93,7 @@ namespace Evveto.FrameWork.BaseDeDatos
         /// <returns>Cadena de caracteres.</returns>
         public string ReaderToString(IDataReader reader, string campo)
         {
-            return (string)(reader[campo] != DBNull.Value ? Convert.ToString(reader[campo]) : "");
+            return reader[campo] != DBNull.Value ? Convert.ToString(reader[campo]) : "";
         }
 
         /// <summary>
@@ -106,7 +106,7 @@ namespace Evveto.FrameWork.BaseDeDatos
         {
             try
             {
-                return (decimal)(reader[campo] != DBNull.Value ? Convert.ToDecimal(reader[campo]) : Decimal.Zero);
+                return reader[campo] != DBNull.Value ? Convert.ToDecimal(reader[campo]) : Decimal.Zero;
             }
             catch (FormatException ex)
             {
@@ -140,7 +140,7 @@ namespace Evveto.FrameWork.BaseDeDatos
         {
             try
             {
-                return (Byte)(reader[campo] != DBNull.Value ? Convert.ToByte(reader[campo]) : (Byte)0);
+                return reader[campo] != DBNull.Value ? Convert.ToByte(reader[campo]) : (Byte)0;
             }
             catch (FormatException ex)
             {
@@ -174,7 +174,7 @@ namespace Evveto.FrameWork.BaseDeDatos
         {
             try
             {
-                return (bool) (reader[campo] != DBNull.Value ? Convert.ToBoolean(reader[campo]) : false);
+                return reader[campo] != DBNull.Value ? Convert.ToBoolean(reader[campo]) : false;
             }
             catch (FormatException ex)
             {
@@ -213,7 +213,7 @@ namespace Evveto.FrameWork.BaseDeDatos
                     }
                     else
                     {
-                        date = (DateTime) Convert.ToDateTime(reader[campo]);
+                        date = Convert.ToDateTime(reader[campo]);
                     }
                 }
                 else
@@ -248,13 +248,9 @@ namespace Evveto.FrameWork.BaseDeDatos
         /// <returns>Valor DateTime nulo.</returns>
         public DateTime? ReaderToDateTimeNulo(IDataReader reader, string campo)
         {
-            DateTime? date;
-
             try
             {
-                date = (DateTime?) (reader[campo] != DBNull.Value ? (DateTime?) Convert.ToDateTime(reader[campo]) : null);
-
-                return date;
+                return reader[campo] != DBNull.Value ? (DateTime?) Convert.ToDateTime(reader[campo]) : null;
             }
             catch (FormatException ex)
             {
@@ -283,7 +279,7 @@ namespace Evveto.FrameWork.BaseDeDatos
         {
             try
             {
-                return (double)(reader[campo] != DBNull.Value ? Convert.ToDouble(reader[campo]) : (double)0);
+                return reader[campo] != DBNull.Value ? Convert.ToDouble(reader[campo]) : 0;
             }
             catch (FormatException ex)
             {
@@ -317,7 +313,7 @@ namespace Evveto.FrameWork.BaseDeDatos
         {
             try
             {
-                return (float)(reader[campo] != DBNull.Value ? (float) Convert.ToDecimal(reader[campo]) : 0);
+                return reader[campo] != DBNull.Value ? (float) Convert.ToDecimal(reader[campo]) : 0;
             }
             catch (FormatException ex)
             {

@@ -7,9 +7,7 @@ namespace Evveto.FrameWork.Utilidad
 
         public static string Generar()
         {
-            Guid serial = new Guid();
-            serial = Guid.NewGuid();
-            return serial.ToString();
+            return Guid.NewGuid().ToString();
         }
 
     }
