@@ -695,13 +695,13 @@ namespace Evveto.FrameWork.BaseDeDatos
         /// </summary>
         /// <param name="cmdText">Consulta a ejecutar.</param>
         /// <param name="parametros">Parametros a utilizar la consulta.</param>
-        /// <param name="strString">Cadena de conexion.</param>
+        /// <param name="strConexion">Cadena de conexion.</param>
         /// <returns>Nuevo registro.</returns>
-        protected int CrearNuevo(string cmdText, List<SqlParameter> parametros, string strString)
+        protected int CrearNuevo(string cmdText, List<SqlParameter> parametros, string strConexion)
         {
             try
             {
-                using (SqlConnection con = new SqlConnection(strString))
+                using (SqlConnection con = new SqlConnection(strConexion))
                 {
                     con.Open();
                     SqlCommand cmd = new SqlCommand(cmdText, con);
@@ -725,7 +725,7 @@ namespace Evveto.FrameWork.BaseDeDatos
         }
 
         /// <summary>
-        /// Actualiza un registro up la entidad en forma genérica.
+        /// Actualiza un registro de la entidad en forma genérica.
         /// </summary>
         /// <param name="cmdText">Consulta a ejecutar.</param>
         /// <param name="parametros">Parámetros a enviar.</param>
